@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using Install_BriteVel;
 using IRD_Setup_Data;
 using Xunit;
 
@@ -30,11 +29,11 @@ namespace Install_BriteVel.Tests
 		#region constructor
 		public UninstallTests()
 		{
-			string strUsers = _strRoot + "/USERS/";
+			string strOwnAppData = _strRoot + "/USERS/" + Environment.UserName.ToUpper() + "/APPDATA";
 			_strInstallFolder = Directory.CreateDirectory(_strRoot + "/PROGRAMS/CENTER").FullName;
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", strUsers + Environment.UserName.ToUpper() + "/APPDATA");
-			_strOwnSettings = strUsers + Environment.UserName.ToUpper() + "/APPDATA/DORVIREX/CENTER";
-			_strOtherSettings = strUsers + "BOB/APPDATA/DORVIREX/CENTER";
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", strOwnAppData);
+			_strOwnSettings = strOwnAppData + "/DORVIREX/CENTER";
+			_strOtherSettings = _strRoot + "/USERS/BOB/APPDATA/DORVIREX/CENTER";
 		}
 
 		public void Dispose()
