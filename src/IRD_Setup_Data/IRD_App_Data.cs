@@ -294,8 +294,9 @@ namespace IRD_Setup_Data
 		/// <summary>
 		/// Finds the same settings folder in every user profile by swapping the current user name
 		/// in the path. With C:\USERS\ANNA\APPDATA\LOCAL\DORVIREX\CENTER and user ANNA, the first
-		/// part is C:\USERS\ and the second APPDATA\LOCAL\DORVIREX\CENTER (the +1 skips the
-		/// backslash after the name). Everything is uppercased so the match ignores case. Returns
+		/// part is C:\USERS\ and the second APPDATA\LOCAL\DORVIREX\CENTER. The name is matched as a
+		/// whole folder between separators, so user USER is not found inside USERS. Everything is
+		/// uppercased so the match ignores case. Returns
 		/// null if the user name is not in the path, no profile has the folder, or an error occurs.
 		/// </summary>
 		protected string [ ] GetOtherUsersFolder (string strConfigFolder_2008, ref string [ ] strUser)
@@ -304,13 +305,13 @@ namespace IRD_Setup_Data
 			{
 				strConfigFolder_2008 = strConfigFolder_2008.ToUpper();
 				string strActualUser = Environment.UserName.ToUpper();
-				int i = strConfigFolder_2008.IndexOf (strActualUser);
+				int i = strConfigFolder_2008.IndexOf (Path.DirectorySeparatorChar + strActualUser + Path.DirectorySeparatorChar);
 				if (i == -1)
 				{
 					return null;
 				}
-				string strFirstPart = strConfigFolder_2008.Substring (0, i);
-				string strSeconPart = strConfigFolder_2008.Substring(i + strActualUser.Length + 1);
+				string strFirstPart = strConfigFolder_2008.Substring (0, i + 1);
+				string strSeconPart = strConfigFolder_2008.Substring(i + strActualUser.Length + 2);
 				string [ ] strUsers = Directory.GetDirectories (strFirstPart);
 				if (strUsers == null || strUsers.Length == 0)
 				{

@@ -165,6 +165,19 @@ namespace Install_BriteVel.Tests
 		}
 
 		[Fact]
+		public void Uninstall_UserNameInsideTheUsersFolderName_FindsTheOtherUser()
+		{
+			// The users folder's name holds the user's name, as USERS holds USER.
+			string strUsers = _strRoot + "/" + Environment.UserName.ToUpper() + "S/";
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", strUsers + Environment.UserName.ToUpper() + "/APPDATA");
+			Create(_strInstallFolder + "/IRD.EXE", strUsers + "BOB/APPDATA/DORVIREX/CENTER");
+
+			Assert.Equal(new[] { QUESTION, CACHE_HINT }, Uninstall("Yes"));
+
+			Assert.False(Directory.Exists(strUsers + "BOB/APPDATA/DORVIREX/CENTER"));
+		}
+
+		[Fact]
 		public void Uninstall_HarmlessMistakes_DeleteNothingUnasked()
 		{
 			// No variant executable: nothing is deleted, nothing asked.
