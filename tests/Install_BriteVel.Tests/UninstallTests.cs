@@ -170,11 +170,12 @@ namespace Install_BriteVel.Tests
 			// The users folder's name holds the user's name, as USERS holds USER.
 			string strUsers = _strRoot + "/" + Environment.UserName.ToUpper() + "S/";
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", strUsers + Environment.UserName.ToUpper() + "/APPDATA");
-			Create(_strInstallFolder + "/IRD.EXE", strUsers + "BOB/APPDATA/DORVIREX/CENTER");
+			string strBobSettings = strUsers + "BOB/APPDATA/DORVIREX/CENTER";
+			Create(_strInstallFolder + "/IRD.EXE", strBobSettings);
 
 			Assert.Equal(new[] { QUESTION, CACHE_HINT }, Uninstall("Yes"));
 
-			Assert.False(Directory.Exists(strUsers + "BOB/APPDATA/DORVIREX/CENTER"));
+			Assert.False(Directory.Exists(strBobSettings));
 		}
 
 		[Fact]
