@@ -299,35 +299,35 @@ namespace IRD_Setup_Data
 		/// uppercased so the match ignores case. Returns
 		/// null if the user name is not in the path, no profile has the folder, or an error occurs.
 		/// </summary>
-		protected string [ ] GetOtherUsersFolder (string strConfigFolder_2008, ref string [ ] strUser)
+		protected string [ ] GetOtherUsersFolder (string strConfigFolder, ref string [ ] strUser)
 		{
 			try
 			{
-				strConfigFolder_2008 = strConfigFolder_2008.ToUpper();
+				strConfigFolder = strConfigFolder.ToUpper();
 				string strActualUser = Environment.UserName.ToUpper();
-				int i = strConfigFolder_2008.IndexOf (Path.DirectorySeparatorChar + strActualUser + Path.DirectorySeparatorChar);
+				int i = strConfigFolder.IndexOf (Path.DirectorySeparatorChar + strActualUser + Path.DirectorySeparatorChar);
 				if (i == -1)
 				{
 					return null;
 				}
-				string strFirstPart = strConfigFolder_2008.Substring (0, i + 1);
-				string strSeconPart = strConfigFolder_2008.Substring(i + strActualUser.Length + 2);
-				string [ ] strUsers = Directory.GetDirectories (strFirstPart);
-				if (strUsers == null || strUsers.Length == 0)
+				string strFirstPart = strConfigFolder.Substring (0, i + 1);
+				string strSecondPart = strConfigFolder.Substring(i + strActualUser.Length + 2);
+				string [ ] strUserFolders = Directory.GetDirectories (strFirstPart);
+				if (strUserFolders == null || strUserFolders.Length == 0)
 				{
 					return null;
 				}
 
-				strUser = new string [strUsers.Length];
+				strUser = new string [strUserFolders.Length];
 
-				string [ ] strFolder = new string[strUsers.Length];
+				string [ ] strFolder = new string[strUserFolders.Length];
 				int iCount = 0;
-				for (i=0;i<strUsers.Length;i++)
+				for (i=0;i<strUserFolders.Length;i++)
 				{
-					string strPath = strUsers[i] + "\\" + strSeconPart;
+					string strPath = strUserFolders[i] + "\\" + strSecondPart;
 					if (Directory.Exists(strPath)) 
 					{
-						strUser[iCount] = "Benutzer: " + Path.GetFileName(strUsers[i]);
+						strUser[iCount] = "Benutzer: " + Path.GetFileName(strUserFolders[i]);
 						strFolder[iCount] = strPath;
 						iCount++;
 					}
