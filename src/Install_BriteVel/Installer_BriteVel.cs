@@ -113,8 +113,7 @@ namespace Install_BriteVel
 		{
 			try
 			{
-				ICollection strKeys = Context.Parameters.Keys;
-				foreach (String strKey in strKeys) 
+				foreach (String strKey in Context.Parameters.Keys) 
 				{
 					if (strKey == "action") 
 					{
@@ -124,7 +123,7 @@ namespace Install_BriteVel
 					{
 						if (strKey == "assemblypath") 
 						{
-							this._strInstallFolder = Path.GetDirectoryName(Context.Parameters[strKey].ToString());
+							this._strInstallFolder = Path.GetDirectoryName(Context.Parameters[strKey]);
 							// The constructor detects the installed variant at once, so it must
 							// run after the folder is known.
 							_oIRD_App_Data = new IRD_App_Data (_strInstallFolder);
